@@ -71,9 +71,9 @@ namespace WXExplorer
                 btnTAF.IsEnabled = false;
                 string uri;
                 if(IsDecoded)
-                    uri = metarDecUri + txtBoxAD.Text + TXT;
+                    uri = metarDecUri + txtBoxAD.Text.Trim() + TXT;
                 else
-                    uri = metarUri + txtBoxAD.Text + TXT;
+                    uri = metarUri + txtBoxAD.Text.Trim() + TXT;
 
                 Uri ftpUri = new Uri(uri);
 
@@ -93,7 +93,7 @@ namespace WXExplorer
                 btnMETAR.IsEnabled = false;
                 btnTAF.IsEnabled = false;
                 
-                Uri ftpUri = new Uri(tafUri + txtBoxAD.Text + TXT);
+                Uri ftpUri = new Uri(tafUri + txtBoxAD.Text.Trim() + TXT);
                 await GoOnlineAsync(ftpUri);
                 btnMETAR.IsEnabled = true;
                 btnTAF.IsEnabled = true;
@@ -194,9 +194,9 @@ namespace WXExplorer
                     btnTAF.IsEnabled = false;
                     string uri;
                     if (IsDecoded)
-                        uri = metarDecUri + txtBoxAD.Text + TXT;
+                        uri = metarDecUri + txtBoxAD.Text.Trim() + TXT;
                     else
-                        uri = metarUri + txtBoxAD.Text + TXT;
+                        uri = metarUri + txtBoxAD.Text.Trim() + TXT;
 
                     Uri ftpUri = new Uri(uri);
 
