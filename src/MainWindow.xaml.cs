@@ -18,10 +18,10 @@ namespace WXExplorer
         private const string metarDecUri = "ftp://tgftp.nws.noaa.gov/data/observations/metar/decoded/";
         private const string metarUri = "ftp://tgftp.nws.noaa.gov/data/observations/metar/stations/";
         private const string tafUri = "ftp://tgftp.nws.noaa.gov/data/forecasts/taf/stations/";
-        private const string W1 = "Error!! No Network is available!! Please check connection.";
-        private const string W2 = "Error!! Please enter ICAO 4-letter location indicator!!";
-        private const string W3 = "Connection problem!!";
-        private const string CNTG = "Connecting ... ";
+        private const string NO_NETWORK = "Error!! No Network is available!! Please check connection.";
+        private const string INVALID_ICAO = "Error!! Please enter ICAO 4-letter location indicator!!";
+        private const string CONNECTION_PROBLEM = "Connection problem!!";
+        private const string CONNECTING = "Connecting ... ";
 
         /// <summary>
         /// Mirrors the checkbox. Only the METAR paths read it; TAF requests ignore it.
@@ -40,7 +40,7 @@ namespace WXExplorer
             {
                 // Nothing re-enables these controls, so the app must be restarted once a network
                 // appears.
-                tbStatus.Text = W1;
+                tbStatus.Text = NO_NETWORK;
                 txtBoxAD.IsEnabled = false;
                 btnMETAR.IsEnabled = false;
                 btnTAF.IsEnabled = false;
@@ -64,7 +64,7 @@ namespace WXExplorer
         {
             if (IsValidICAO(txtBoxAD.Text.Trim()))
             {
-                tbStatus.Text = CNTG;
+                tbStatus.Text = CONNECTING;
                 // Both buttons stay disabled while a download is pending, so only one request runs
                 // at a time from the buttons.
                 btnMETAR.IsEnabled = false;
@@ -82,14 +82,14 @@ namespace WXExplorer
                 btnTAF.IsEnabled = true;
             }
             else
-                tbStatus.Text = W2;
+                tbStatus.Text = INVALID_ICAO;
         }
 
         private async void btnTAF_Click(object sender, RoutedEventArgs e)
         {
             if (IsValidICAO(txtBoxAD.Text.Trim()))
             {
-                tbStatus.Text = CNTG;
+                tbStatus.Text = CONNECTING;
                 btnMETAR.IsEnabled = false;
                 btnTAF.IsEnabled = false;
                 
@@ -99,7 +99,7 @@ namespace WXExplorer
                 btnTAF.IsEnabled = true;
             }
             else
-                tbStatus.Text = W2;
+                tbStatus.Text = INVALID_ICAO;
         }
 
         /// <summary>
@@ -147,7 +147,7 @@ namespace WXExplorer
             }
             catch (WebException webEx)
             {
-                tbStatus.Text = W3 + Environment.NewLine + webEx.Message;
+                tbStatus.Text = CONNECTION_PROBLEM + Environment.NewLine + webEx.Message;
             }
             catch (IOException ioExc)
             {
@@ -189,7 +189,7 @@ namespace WXExplorer
             {
                 if (IsValidICAO(txtBoxAD.Text.Trim()))
                 {
-                    tbStatus.Text = CNTG;
+                    tbStatus.Text = CONNECTING;
                     btnMETAR.IsEnabled = false;
                     btnTAF.IsEnabled = false;
                     string uri;
@@ -205,7 +205,7 @@ namespace WXExplorer
                     btnTAF.IsEnabled = true;
                 }
                 else
-                    tbStatus.Text = W2;
+                    tbStatus.Text = INVALID_ICAO;
             }
         }
 
